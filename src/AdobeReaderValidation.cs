@@ -73,13 +73,13 @@ namespace MigrationManager.VisualInstaller.SystemValidation
                     {
                         // Four places are tried: the Reader and Acrobat keys under both
                         // LocalMachine and CurrentUser.
-                        if (Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\Adobe\Acrobat Reader\{0}\Installer", regVersion)) != null || Registry.CurrentUser.OpenSubKey(string.Format(@"SOFTWARE\Adobe\Acrobat Reader\{0}\Installer", regVersion)) != null || Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\Adobe\Adobe Acrobat\{0}\Installer", regVersion)) != null || Registry.CurrentUser.OpenSubKey(string.Format(@"SOFTWARE\Adobe\Adobe Acrobat\{0}\Installer", regVersion)) != null)
+                        if (KeyExists(Registry.LocalMachine, string.Format(@"SOFTWARE\Adobe\Acrobat Reader\{0}\Installer", regVersion)) || KeyExists(Registry.CurrentUser, string.Format(@"SOFTWARE\Adobe\Acrobat Reader\{0}\Installer", regVersion)) || KeyExists(Registry.LocalMachine, string.Format(@"SOFTWARE\Adobe\Adobe Acrobat\{0}\Installer", regVersion)) || KeyExists(Registry.CurrentUser, string.Format(@"SOFTWARE\Adobe\Adobe Acrobat\{0}\Installer", regVersion)))
                         { systemState = ValidationState.Passed; break; }
                     }
                     if (plattform == "64Bit" | plattform == "Any")
                     {
                         // Same four keys under Wow6432Node.
-                        if (Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\Wow6432Node\Adobe\Acrobat Reader\{0}\Installer", regVersion)) != null || Registry.CurrentUser.OpenSubKey(string.Format(@"SOFTWARE\Wow6432Node\Adobe\Acrobat Reader\{0}\Installer", regVersion)) != null || Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\Wow6432Node\Adobe\Adobe Acrobat\{0}\Installer", regVersion)) != null || Registry.CurrentUser.OpenSubKey(string.Format(@"SOFTWARE\Wow6432Node\Adobe\Adobe Acrobat\{0}\Installer", regVersion)) != null)
+                        if (KeyExists(Registry.LocalMachine, string.Format(@"SOFTWARE\Wow6432Node\Adobe\Acrobat Reader\{0}\Installer", regVersion)) || KeyExists(Registry.CurrentUser, string.Format(@"SOFTWARE\Wow6432Node\Adobe\Acrobat Reader\{0}\Installer", regVersion)) || KeyExists(Registry.LocalMachine, string.Format(@"SOFTWARE\Wow6432Node\Adobe\Adobe Acrobat\{0}\Installer", regVersion)) || KeyExists(Registry.CurrentUser, string.Format(@"SOFTWARE\Wow6432Node\Adobe\Adobe Acrobat\{0}\Installer", regVersion)))
                         { systemState = ValidationState.Passed; break; }
                     }
                 }
@@ -105,6 +105,12 @@ namespace MigrationManager.VisualInstaller.SystemValidation
             }
             // Raised only after Detail is complete, so listeners see the full text.
             RaiseCompleted(systemState);
+        }
+
+        // Disposes the opened key, so no registry handle is left to the finalizer.
+        private static bool KeyExists(RegistryKey hive, string path)
+        {
+            using (RegistryKey key = hive.OpenSubKey(path)) { return key != null; }
         }
 
         public override void Initialize()

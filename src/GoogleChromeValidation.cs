@@ -27,7 +27,7 @@ namespace MigrationManager.VisualInstaller.SystemValidation
         {
             Detail = "";
             // The non-short-circuit | queries both hives even when the first one already matched.
-            if (Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\chrome.exe") != null | Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\chrome.exe") != null)
+            if (KeyExists(Registry.LocalMachine, @"Software\Microsoft\Windows\CurrentVersion\App Paths\chrome.exe") | KeyExists(Registry.CurrentUser, @"Software\Microsoft\Windows\CurrentVersion\App Paths\chrome.exe"))
             {
                 // Detail is set before RaiseCompleted so handlers read the result message.
                 Detail = ("Google Chrome has been found on your system.");
@@ -39,6 +39,12 @@ namespace MigrationManager.VisualInstaller.SystemValidation
                 RaiseCompleted(ValidationState.Failed);
             }
             
+        }
+
+        // Disposes the opened key, so no registry handle is left to the finalizer.
+        private static bool KeyExists(RegistryKey hive, string path)
+        {
+            using (RegistryKey key = hive.OpenSubKey(path)) { return key != null; }
         }
 
         public override void Initialize()
