@@ -30,12 +30,12 @@ namespace MigrationManager.VisualInstaller.SystemValidation
             if (KeyExists(Registry.LocalMachine, @"Software\Microsoft\Windows\CurrentVersion\App Paths\chrome.exe") | KeyExists(Registry.CurrentUser, @"Software\Microsoft\Windows\CurrentVersion\App Paths\chrome.exe"))
             {
                 // Detail is set before RaiseCompleted so handlers read the result message.
-                Detail = ("Google Chrome has been found on your system.");
+                Detail = "Google Chrome has been found on your system.";
                 RaiseCompleted(ValidationState.Passed);
             }
             else
             {
-                Detail = ("Google Chrome is required.");
+                Detail = "Google Chrome is required.";
                 RaiseCompleted(ValidationState.Failed);
             }
             
